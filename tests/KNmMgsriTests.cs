@@ -127,6 +127,7 @@ public class KNmMgsriTests : IDisposable
         object parameters = new object[] { "p" };
         Assert.Equal("fila 0", Provider("Records").AS_GetRecords("Records", 1, out count, 0, "", ref parameters, ref owner));
         Assert.Equal(1, count);
+        Assert.Equal("", parameters);
     }
 
     [Fact]
@@ -179,7 +180,6 @@ public class KNmMgsriTests : IDisposable
         Assert.Equal("", gateway.AS_DataRequest("Converted", DBNull.Value));
         object parameters = DBNull.Value;
         Assert.Equal("fila 0\nfila 1", gateway.AS_GetRecords("Converted", 0, out count, 0, null, ref parameters, ref owner));
-        Assert.Equal("", parameters);
         parameters = 5;
         Assert.Equal("fila 0", gateway.AS_GetRecords("Converted", 1, out count, 0, null, ref parameters, ref owner));
     }
