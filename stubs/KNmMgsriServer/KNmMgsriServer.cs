@@ -45,18 +45,16 @@ namespace KNmMgsriBD.Stubs
                 throw new FaultException("Sesión no iniciada");
         }
 
+        /// <summary>The provider's records; the caller holds the lock on providers.</summary>
         static List<string> Records(string provider, bool create = false)
         {
-            lock (providers)
+            if (!providers.ContainsKey(provider))
             {
-                if (!providers.ContainsKey(provider))
-                {
-                    if (!create)
-                        throw new FaultException("Proveedor no encontrado: " + provider);
-                    providers[provider] = new List<string>();
-                }
-                return providers[provider];
+                if (!create)
+                    throw new FaultException("Proveedor no encontrado: " + provider);
+                providers[provider] = new List<string>();
             }
+            return providers[provider];
         }
 
         static object Item(object[] items, int index)
@@ -138,9 +136,8 @@ namespace KNmMgsriBD.Stubs
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Call("AS_ApplyUpdates", ProviderName);
-            List<string> records = Records(ProviderName, true);
             lock (providers)
-                records.Add(Convert.ToString(Delta));
+                Records(ProviderName, true).Add(Convert.ToString(Delta));
             ErrorCount = 0;
             return null;
         }
@@ -148,9 +145,9 @@ namespace KNmMgsriBD.Stubs
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Call("AS_GetRecords", ProviderName);
-            List<string> records = Records(ProviderName);
             lock (providers)
             {
+                List<string> records = Records(ProviderName);
                 string[] sent = (Count > 0 ? records.Take(Count) : records).ToArray();
                 RecsOut = sent.Length;
                 return string.Join("\n", sent);
@@ -167,7 +164,8 @@ namespace KNmMgsriBD.Stubs
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Call("AS_DataRequest", ProviderName);
-            Records(ProviderName);
+            lock (providers)
+                Records(ProviderName);
             return string.Join(",", Data);
         }
 
@@ -188,9 +186,8 @@ namespace KNmMgsriBD.Stubs
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             Call("AS_Execute", ProviderName);
-            List<string> records = Records(ProviderName);
             lock (providers)
-                records.Add(CommandText);
+                Records(ProviderName).Add(CommandText);
         }
     }
 }
