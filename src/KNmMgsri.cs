@@ -64,8 +64,9 @@ namespace KNmMgsriBD
         }
 
         /// <summary>
-        /// After a communication error or timeout, reconnects and retries once. An exception from
-        /// the retry leaves the catch block unwrapped.
+        /// After a communication error, reconnects and retries once. An exception from the retry
+        /// leaves the catch block unwrapped. A timeout is not retried, because the server may
+        /// already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -91,13 +92,9 @@ namespace KNmMgsriBD
                     return DBNull.Value;
                 return l_resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                l_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (l_resultado == null)
-                    return DBNull.Value;
-                return l_resultado;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -514,14 +511,10 @@ namespace KNmMgsriBD
                 pDataOUT = l_params_out;
                 return resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] l_params = (object[])pDataIN;
-                object[] l_params_out;
-                int resultado = com.EjecutarSQL(l_params, out l_params_out, out pStError);
-                pDataOUT = l_params_out;
-                return resultado;
+                // Not retried: the server may already have executed the statement.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -189,13 +189,25 @@ public class KNmMgsriTests : IDisposable
     {
         KNmMgsri gateway = Provider("Dropped");
         Restart();
-        Assert.Equal(0, gateway.EjecutarSQL(new object[] { "select 2" }, out data, out text));
-        Assert.Equal("select 2", ((object[])data)[0]);
-        Restart();
         object parameters = DBNull.Value;
         Assert.Equal("fila 0", gateway.AS_GetRecords("Dropped", 1, out count, 0, "", ref parameters, ref owner));
         Restart();
         Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => gateway.Generic(new object[] { "a" }, out data)).Message);
+    }
+
+    /// <summary>
+    /// Under Mono a dropped session surfaces as a TimeoutException. The server may have run a call
+    /// that timed out, so a change is not sent again.
+    /// </summary>
+    [Fact]
+    public void AfterATimeoutChangesAreNotSentAgain()
+    {
+        KNmMgsri gateway = Connect();
+        Restart();
+        Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => gateway.EjecutarSQL(new object[] { "select 2" }, out data, out text)).Message);
+        gateway = Connect();
+        Restart();
+        Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => gateway.AS_ApplyUpdates("Timeout", "fila 0", 0, out count, ref owner)).Message);
     }
 
     [Fact]
@@ -203,7 +215,8 @@ public class KNmMgsriTests : IDisposable
     {
         KNmMgsri gateway = Connect("");
         Restart();
-        Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => gateway.EjecutarSQL(new object[] { "select 1" }, out data, out text)).Message);
+        object parameters = DBNull.Value;
+        Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => gateway.AS_GetRecords("Nadie", 1, out count, 0, "", ref parameters, ref owner)).Message);
     }
 
     [Fact]
