@@ -54,13 +54,16 @@ namespace KNmMgsriBD
 
         /// <summary>
         /// The values are kept so a reconnect can create a new channel. Each call replaces the
-        /// channel without closing the previous one.
+        /// channel and aborts the previous one, which may be dead after a dropped session.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            ServiceReference.IKNmMgsriWCF previous = com;
             com = new ServiceWrapper<ServiceReference.IKNmMgsriWCF>(valueA, valueB).Channel;
+            if (previous != null)
+                ((IClientChannel)previous).Abort();
         }
 
         /// <summary>
@@ -309,13 +312,13 @@ namespace KNmMgsriBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
