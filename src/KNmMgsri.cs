@@ -35,8 +35,8 @@ namespace KNmMgsriBD
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         /// <summary>
         /// Rebuilds the channel from the cached endpoint values, then replays the cached login. A
@@ -45,7 +45,7 @@ namespace KNmMgsriBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -56,12 +56,12 @@ namespace KNmMgsriBD
         /// The values are kept so a reconnect can create a new channel. Each call replaces the
         /// channel and aborts the previous one, which may be dead after a dropped session.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             ServiceReference.IKNmMgsriWCF previous = com;
-            com = new ServiceWrapper<ServiceReference.IKNmMgsriWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmMgsriWCF>(host, port).Channel;
             if (previous != null)
                 ((IClientChannel)previous).Abort();
         }
