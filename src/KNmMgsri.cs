@@ -275,9 +275,9 @@ namespace KNmMgsriBD
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException Message)
+            catch (CommunicationException e)
             {
-                throw new COMException(Message.Message);
+                throw new COMException(e.Message);
             }
             catch (TimeoutException e)
             {
@@ -445,8 +445,7 @@ namespace KNmMgsriBD
             try
             {
                 object[] l_params = (object[])pDataIN;
-                int resultado = com.GenerarRMT(l_params);
-                return resultado;
+                return com.GenerarRMT(l_params);
             }
             catch (FaultException e)
             {
